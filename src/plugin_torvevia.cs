@@ -120,6 +120,7 @@ namespace plugins
 
             System.Net.ServicePointManager.Expect100Continue = false;
             System.Net.ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12; // equivalente a Protocols="Tls1, Ssl3" em app.config e web.config
+            System.Net.ServicePointManager.ServerCertificateValidationCallback = ValidaCertificado;
 
             if (url.StartsWith("https"))
             {
@@ -192,7 +193,7 @@ namespace plugins
         {
             nfsecomum.Log.WriteLine("plugin_torvevia BeltaroConsultarLoteRps " + VERSAO);
 
-            string arquivoResposta = "lotes\\" + envio.ConsultarLoteRpsEnvio.Prestador.CpfCnpj.Item + "\\" + envio.ConsultarLoteRpsEnvio.Protocolo;
+            string arquivoResposta = Path.Combine("lotes", envio.ConsultarLoteRpsEnvio.Prestador.CpfCnpj.Item, envio.ConsultarLoteRpsEnvio.Protocolo);
             if (envio.ConsultarLoteRpsEnvio.Protocolo.Contains(".") && File.Exists(arquivoResposta) && DentroDeLotes(arquivoResposta))
             {
                 nfsecomum.Log.WriteLine("plugin_torvevia - Lê arquivo de controle " + arquivoResposta);
@@ -242,6 +243,7 @@ namespace plugins
 
             System.Net.ServicePointManager.Expect100Continue = false;
             System.Net.ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12; // equivalente a Protocols="Tls1, Ssl3" em app.config e web.config
+            System.Net.ServicePointManager.ServerCertificateValidationCallback = ValidaCertificado;
 
             if (url.StartsWith("https"))
                 proxyconsulta.ClientCertificates.Add(certificado);
@@ -290,7 +292,7 @@ namespace plugins
         {
             nfsecomum.Log.WriteLine("plugin_torvevia BeltaroConsultarNfseRps " + VERSAO);
 
-            string arquivoResposta = "lotes\\" + envio.ConsultarNfseRpsEnvio.Prestador.CpfCnpj.Item + "\\" + envio.ConsultarNfseRpsEnvio.IdentificacaoRps.Serie + "." + envio.ConsultarNfseRpsEnvio.IdentificacaoRps.Numero;
+            string arquivoResposta = Path.Combine("lotes", envio.ConsultarNfseRpsEnvio.Prestador.CpfCnpj.Item, envio.ConsultarNfseRpsEnvio.IdentificacaoRps.Serie + "." + envio.ConsultarNfseRpsEnvio.IdentificacaoRps.Numero);
             if (File.Exists(arquivoResposta) && DentroDeLotes(arquivoResposta))
             {
                 nfsecomum.Log.WriteLine("plugin_torvevia - Lê arquivo de controle " + arquivoResposta);
@@ -329,7 +331,7 @@ namespace plugins
         {
             nfsecomum.Log.WriteLine("plugin_torvevia BeltaroConsultarNfse " + VERSAO);
 
-            string arquivoResposta = "lotes\\" + envio.ConsultarNfseFaixaEnvio.Prestador.CpfCnpj.Item + "\\" + Funcoes.FunGenericas.retornaNumeroNfse(envio.ConsultarNfseFaixaEnvio.Faixa.NumeroNfseInicial);
+            string arquivoResposta = Path.Combine("lotes", envio.ConsultarNfseFaixaEnvio.Prestador.CpfCnpj.Item, Funcoes.FunGenericas.retornaNumeroNfse(envio.ConsultarNfseFaixaEnvio.Faixa.NumeroNfseInicial));
             if (File.Exists(arquivoResposta) && DentroDeLotes(arquivoResposta))
             {
                 nfsecomum.Log.WriteLine("plugin_torvevia - Lê arquivo de controle " + arquivoResposta);
@@ -522,11 +524,11 @@ namespace plugins
             EnviarLoteRpsResposta dest = new EnviarLoteRpsResposta();
             ConsultarLoteRpsResposta respLote = new ConsultarLoteRpsResposta();
             string cnpj = envio.EnviarLoteRpsEnvio.LoteRps.CpfCnpj.Item;
-            String dirlote = "lotes\\" + cnpj;
+            String dirlote = Path.Combine("lotes", cnpj);
             string strXmlres = "";
             string fileconsult = "";
             string fileout = envio.EnviarLoteRpsEnvio.LoteRps.ListaRps[0].InfDeclaracaoPrestacaoServico.Rps.IdentificacaoRps.Serie + "." + envio.EnviarLoteRpsEnvio.LoteRps.ListaRps[0].InfDeclaracaoPrestacaoServico.Rps.IdentificacaoRps.Numero;
-            bool gravaControle = DentroDeLotes(dirlote) && DentroDeLotes(dirlote + "\\" + fileout);
+            bool gravaControle = DentroDeLotes(dirlote) && DentroDeLotes(Path.Combine(dirlote, fileout));
             if (gravaControle && !Directory.Exists(dirlote))
             {
                 Directory.CreateDirectory(dirlote);
@@ -584,17 +586,17 @@ namespace plugins
             StreamWriter sw;
             if (gravaControle)
             {
-                sw = new StreamWriter(dirlote + "\\" + fileout);
+                sw = new StreamWriter(Path.Combine(dirlote, fileout));
                 sw.WriteLine(strXmlres);
                 sw.Close();
             }
             else
             {
-                nfsecomum.Log.WriteLine("plugin_torvevia - Caminho fora da pasta de lotes: " + dirlote + "\\" + fileout);
+                nfsecomum.Log.WriteLine("plugin_torvevia - Caminho fora da pasta de lotes: " + Path.Combine(dirlote, fileout));
             }
-            if (gravaControle && fileconsult != "" && DentroDeLotes(dirlote + "\\" + fileconsult))
+            if (gravaControle && fileconsult != "" && DentroDeLotes(Path.Combine(dirlote, fileconsult)))
             {
-                sw = new StreamWriter(dirlote + "\\" + fileconsult);
+                sw = new StreamWriter(Path.Combine(dirlote, fileconsult));
                 sw.WriteLine(strXmlres);
                 sw.Close();
             }
@@ -637,6 +639,7 @@ namespace plugins
                 tpn[0].Nfse.versao = "2.00";
                 tpn[0].Nfse.InfNfse = new tcInfNfse();
                 tcInfNfse newNfse = tpn[0].Nfse.InfNfse;
+                ConverteNfse(orig.ListaNfse, newNfse);
                 ((ConsultarLoteRpsRespostaListaNfse)dest.Item).CompNfse = tpn;
             }
             else
@@ -867,30 +870,30 @@ namespace plugins
                     nfsetipos.tcValoresDeclaracaoServico dinfservicovalores = dinfservico.Valores;
                     dinfservicovalores.ValorServicos = decimal.Parse(oinfservicovalores.ValorServicos.ToString());
                     dinfservicovalores.ValorDeducoes = decimal.Parse(oinfservicovalores.ValorDeducoes.ToString());
-                    dinfservicovalores.ValorPisSpecified = dinfservicovalores.ValorPisSpecified;
-                    dinfservicovalores.ValorPis = dinfservicovalores.ValorPis;
-                    dinfservicovalores.ValorCofinsSpecified = dinfservicovalores.ValorCofinsSpecified;
-                    dinfservicovalores.ValorCofins = dinfservicovalores.ValorCofins;
-                    dinfservicovalores.ValorInssSpecified = dinfservicovalores.ValorInssSpecified;
-                    dinfservicovalores.ValorInss = dinfservicovalores.ValorInss;
-                    dinfservicovalores.ValorIrSpecified = dinfservicovalores.ValorIrSpecified;
-                    dinfservicovalores.ValorIr = dinfservicovalores.ValorIr;
-                    dinfservicovalores.ValorCsllSpecified = dinfservicovalores.ValorCsllSpecified;
-                    dinfservicovalores.ValorCsll = dinfservicovalores.ValorCsll;
-                    dinfservicovalores.OutrasRetencoesSpecified = dinfservicovalores.OutrasRetencoesSpecified;
-                    dinfservicovalores.OutrasRetencoes = dinfservicovalores.OutrasRetencoes;
-                    dinfservicovalores.ValorIssSpecified = dinfservicovalores.ValorIssSpecified;
-                    dinfservicovalores.ValorIss = dinfservicovalores.ValorIss;
-                    dinfservicovalores.AliquotaSpecified = dinfservicovalores.AliquotaSpecified;
-                    dinfservicovalores.Aliquota = dinfservicovalores.Aliquota;
-                    dinfservicovalores.DescontoIncondicionadoSpecified = dinfservicovalores.DescontoIncondicionadoSpecified;
-                    dinfservicovalores.DescontoIncondicionado = dinfservicovalores.DescontoIncondicionado;
-                    dinfservicovalores.DescontoCondicionadoSpecified = dinfservicovalores.DescontoCondicionadoSpecified;
-                    dinfservicovalores.DescontoCondicionado = dinfservicovalores.DescontoCondicionado;
+                    dinfservicovalores.ValorPisSpecified = true;
+                    dinfservicovalores.ValorPis = decimal.Parse(oinfservicovalores.ValorPis.ToString());
+                    dinfservicovalores.ValorCofinsSpecified = true;
+                    dinfservicovalores.ValorCofins = decimal.Parse(oinfservicovalores.ValorCofins.ToString());
+                    dinfservicovalores.ValorInssSpecified = true;
+                    dinfservicovalores.ValorInss = decimal.Parse(oinfservicovalores.ValorInss.ToString());
+                    dinfservicovalores.ValorIrSpecified = true;
+                    dinfservicovalores.ValorIr = decimal.Parse(oinfservicovalores.ValorIr.ToString());
+                    dinfservicovalores.ValorCsllSpecified = true;
+                    dinfservicovalores.ValorCsll = decimal.Parse(oinfservicovalores.ValorCsll.ToString());
+                    dinfservicovalores.OutrasRetencoesSpecified = true;
+                    dinfservicovalores.OutrasRetencoes = decimal.Parse(oinfservicovalores.OutrasRetencoes.ToString());
+                    dinfservicovalores.ValorIssSpecified = true;
+                    dinfservicovalores.ValorIss = decimal.Parse(oinfservicovalores.ValorIss.ToString());
+                    dinfservicovalores.AliquotaSpecified = true;
+                    dinfservicovalores.Aliquota = decimal.Parse(oinfservicovalores.Aliquota.ToString());
+                    dinfservicovalores.DescontoIncondicionadoSpecified = true;
+                    dinfservicovalores.DescontoIncondicionado = decimal.Parse(oinfservicovalores.DescontoIncondicionado.ToString());
+                    dinfservicovalores.DescontoCondicionadoSpecified = true;
+                    dinfservicovalores.DescontoCondicionado = decimal.Parse(oinfservicovalores.DescontoCondicionado.ToString());
                 }
                 dinfservico.IssRetido = oinfservico.IssRetido;
-                dinfservico.ResponsavelRetencaoSpecified = dinfservico.ResponsavelRetencaoSpecified;
-                dinfservico.ResponsavelRetencao = dinfservico.ResponsavelRetencao;
+                dinfservico.ResponsavelRetencaoSpecified = true;
+                dinfservico.ResponsavelRetencao = oinfservico.ResponsavelRetencao;
                 dinfservico.ItemListaServico = oinfservico.ItemListaServico;
                 dinfservico.CodigoCnae = oinfservico.CodigoCnae;
                 dinfservico.CodigoTributacaoMunicipio = oinfservico.CodigoTributacaoMunicipio;

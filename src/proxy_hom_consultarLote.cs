@@ -30,20 +30,21 @@ namespace proxy_hom_consultarLote
     }
 
     [XmlType(Namespace = "http://www.abrasf.org.br/nfse.xsd")]
+    [XmlRoot(Namespace = "http://www.abrasf.org.br/nfse.xsd")]
     public class ConsultarLoteRpsEnvio
     {
         public tcIdentificacaoPessoaEmpresa Prestador;
         public string Protocolo;
     }
 
-    [XmlType(Namespace = "http://www.abrasf.org.br/nfse.xsd")]
+    [XmlType(Namespace = "http://www.abrasf.org.br/nfse.xsd", AnonymousType = true)]
     public class tcIdentificacaoPessoaEmpresa
     {
         public tcCpfCnpj CpfCnpj;
         public string InscricaoMunicipal;
     }
 
-    [XmlType(Namespace = "http://www.abrasf.org.br/nfse.xsd")]
+    [XmlType(Namespace = "http://www.abrasf.org.br/nfse.xsd", AnonymousType = true)]
     public class tcCpfCnpj
     {
         public string Cnpj;
@@ -51,6 +52,7 @@ namespace proxy_hom_consultarLote
     }
 
     [XmlType(Namespace = "http://www.abrasf.org.br/nfse.xsd")]
+    [XmlRoot(Namespace = "http://www.abrasf.org.br/nfse.xsd")]
     public class ConsultarLoteRpsResposta
     {
         public sbyte Situacao;

@@ -29,6 +29,7 @@ namespace proxy_recepcionarLoteSincrono
     }
 
     [XmlType(Namespace = "http://www.abrasf.org.br/nfse.xsd")]
+    [XmlRoot(Namespace = "http://www.abrasf.org.br/nfse.xsd")]
     public class EnviarLoteRpsSincronoEnvio
     {
         public tcLoteRps LoteRps;
@@ -159,6 +160,7 @@ namespace proxy_recepcionarLoteSincrono
     }
 
     [XmlType(Namespace = "http://www.abrasf.org.br/nfse.xsd")]
+    [XmlRoot(Namespace = "http://www.abrasf.org.br/nfse.xsd")]
     public class EnviarLoteRpsSincronoResposta
     {
         public long NumeroLote;

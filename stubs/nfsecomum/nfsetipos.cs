@@ -6,6 +6,7 @@ using System.Xml.Serialization;
 namespace nfsetipos
 {
     [XmlType(Namespace = "http://www.abrasf.org.br/nfse.xsd")]
+    [XmlRoot(Namespace = "http://www.abrasf.org.br/nfse.xsd")]
     public class BeltaroEnviarLoteRpsEnvio
     {
         public EnviarLoteRpsEnvio EnviarLoteRpsEnvio;
@@ -16,24 +17,28 @@ namespace nfsetipos
     }
 
     [XmlType(Namespace = "http://www.abrasf.org.br/nfse.xsd")]
+    [XmlRoot(Namespace = "http://www.abrasf.org.br/nfse.xsd")]
     public class BeltaroConsultarLoteRpsEnvio
     {
         public ConsultarLoteRpsEnvio ConsultarLoteRpsEnvio;
     }
 
     [XmlType(Namespace = "http://www.abrasf.org.br/nfse.xsd")]
+    [XmlRoot(Namespace = "http://www.abrasf.org.br/nfse.xsd")]
     public class BeltaroConsultarNfseRpsEnvio
     {
         public ConsultarNfseRpsEnvio ConsultarNfseRpsEnvio;
     }
 
     [XmlType(Namespace = "http://www.abrasf.org.br/nfse.xsd")]
+    [XmlRoot(Namespace = "http://www.abrasf.org.br/nfse.xsd")]
     public class BeltaroConsultarNfseEnvio
     {
         public ConsultarNfseFaixaEnvio ConsultarNfseFaixaEnvio;
     }
 
     [XmlType(Namespace = "http://www.abrasf.org.br/nfse.xsd")]
+    [XmlRoot(Namespace = "http://www.abrasf.org.br/nfse.xsd")]
     public class BeltaroCancelarNfseEnvio
     {
         public CancelarNfseEnvio CancelarNfseEnvio;
@@ -227,6 +232,7 @@ namespace nfsetipos
     }
 
     [XmlType(Namespace = "http://www.abrasf.org.br/nfse.xsd")]
+    [XmlRoot(Namespace = "http://www.abrasf.org.br/nfse.xsd")]
     public class EnviarLoteRpsResposta
     {
         [XmlElement("NumeroLote", typeof(string))]
@@ -254,6 +260,7 @@ namespace nfsetipos
     }
 
     [XmlType(Namespace = "http://www.abrasf.org.br/nfse.xsd")]
+    [XmlRoot(Namespace = "http://www.abrasf.org.br/nfse.xsd")]
     public class ConsultarLoteRpsResposta
     {
         public sbyte Situacao;
@@ -285,6 +292,7 @@ namespace nfsetipos
     }
 
     [XmlType(Namespace = "http://www.abrasf.org.br/nfse.xsd")]
+    [XmlRoot(Namespace = "http://www.abrasf.org.br/nfse.xsd")]
     public class tcInfNfse
     {
         public string Numero;
@@ -399,6 +407,7 @@ namespace nfsetipos
     }
 
     [XmlType(Namespace = "http://www.abrasf.org.br/nfse.xsd")]
+    [XmlRoot(Namespace = "http://www.abrasf.org.br/nfse.xsd")]
     public class CancelarNfseResposta
     {
         [XmlElement("ListaMensagemRetorno", typeof(ListaMensagemRetorno))]
