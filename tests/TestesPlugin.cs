@@ -55,7 +55,7 @@ namespace tests
 
         private static T LeTexto<T>(string xml)
         {
-            return (T)new XmlSerializer(typeof(T)).Deserialize(new StringReader(xml.Trim('\uFEFF')));
+            return (T)new XmlSerializer(typeof(T)).Deserialize(new StringReader(xml));
         }
 
         private EnviarLoteRpsResposta Envia(string numero, string discriminacao, X509Certificate2 certificado = null)

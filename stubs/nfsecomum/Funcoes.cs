@@ -26,7 +26,7 @@ namespace Funcoes
         public static string MontaCompNfse(string xmlInfNfse, string cnpj)
         {
             XmlDocument documento = new XmlDocument();
-            documento.LoadXml(xmlInfNfse.Trim('\uFEFF').Replace("<tcInfNfse", "<InfNfse").Replace("</tcInfNfse>", "</InfNfse>"));
+            documento.LoadXml(xmlInfNfse.Replace("<tcInfNfse", "<InfNfse").Replace("</tcInfNfse>", "</InfNfse>"));
             XmlElement declaracao = documento.DocumentElement["DeclaracaoPrestacaoServico", NAMESPACE];
             declaracao = declaracao == null ? null : declaracao["InfDeclaracaoPrestacaoServico", NAMESPACE];
             if (declaracao != null && declaracao["Prestador", NAMESPACE] == null)
