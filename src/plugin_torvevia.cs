@@ -101,6 +101,8 @@ namespace plugins
             }
             strXmlprov = xmldoc.OuterXml;
             nfsecomum.Log.WriteLine("ENVIO assinado" + "\r\n" + strXmlprov);
+            // vai ao web service o XML acima, com as assinaturas e sem as TAGs retiradas
+            enviarLoteRpsEnvio = (proxy_recepcionarLoteSincrono.EnviarLoteRpsSincronoEnvio)xs.Deserialize(new XmlNodeReader(xmldoc));
             // DADOS DA REQUISICAO /////////////////////////////////////////////////////
 
             // PROXY /////////////////////////////////////////////////////////////////////////////////
@@ -204,6 +206,7 @@ namespace plugins
                 {
                     resposta += reader.ReadLine();
                 }
+                reader.Close();
                 nfsecomum.Log.WriteLine("RESPOSTA" + "\r\n" + resposta);
                 return;
             }
@@ -245,7 +248,7 @@ namespace plugins
             System.Net.ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12; // equivalente a Protocols="Tls1, Ssl3" em app.config e web.config
             System.Net.ServicePointManager.ServerCertificateValidationCallback = ValidaCertificado;
 
-            if (url.StartsWith("https"))
+            if (url.StartsWith("https") && certificado != null)
                 proxyconsulta.ClientCertificates.Add(certificado);
 
             proxy_hom_consultarLote.cabecalho cab = new proxy_hom_consultarLote.cabecalho();
@@ -303,6 +306,7 @@ namespace plugins
                 {
                     resposta += reader.ReadLine();
                 }
+                reader.Close();
                 nfsecomum.Log.WriteLine("RESPOSTA" + "\r\n" + resposta);
 
                 resposta = resposta.Replace("ConsultarLoteRpsResposta", "ConsultarNfseRpsResposta");
@@ -342,6 +346,7 @@ namespace plugins
                 {
                     resposta += reader.ReadLine();
                 }
+                reader.Close();
                 nfsecomum.Log.WriteLine("RESPOSTA" + "\r\n" + resposta);
 
                 resposta = resposta.Replace("ConsultarLoteRpsResposta", "ConsultarNfseRpsResposta");
@@ -439,6 +444,7 @@ namespace plugins
                 dtipinfservico.Valores.DescontoIncondicionado = double.Parse(otipinfservicovalores.DescontoIncondicionado.ToString());
                 dtipinfservico.Valores.DescontoCondicionado = double.Parse(otipinfservicovalores.DescontoCondicionado.ToString());
                 dtipinfservico.IssRetido = otipinfservico.IssRetido;
+                dtipinfservico.ResponsavelRetencaoSpecified = true;
                 dtipinfservico.ResponsavelRetencao = otipinfservico.ResponsavelRetencao;
                 dtipinfservico.ItemListaServico = otipinfservico.ItemListaServico;
                 dtipinfservico.CodigoCnae = otipinfservico.CodigoCnae;
@@ -503,7 +509,7 @@ namespace plugins
                         dtipinftomserv.Endereco.Bairro = otipinftomserv.Endereco.Bairro;
                         dtipinftomserv.Endereco.CodigoMunicipio = otipinftomserv.Endereco.CodigoMunicipio;
                         dtipinftomserv.Endereco.Uf = otipinftomserv.Endereco.Uf;
-                        if (otipinftomserv.Endereco.CodigoPais.ToString() != "1058" && otipinftomserv.Endereco.CodigoPais.ToString() != null)
+                        if (!String.IsNullOrEmpty(otipinftomserv.Endereco.Cep))
                             dtipinftomserv.Endereco.Cep = int.Parse(otipinftomserv.Endereco.Cep);
                     }
                     if (otipinftomserv.Contato != null)
@@ -832,7 +838,7 @@ namespace plugins
                              infnfse.PrestadorServico.Endereco.CodigoMunicipio;
                 nfseDest.EnderecoPrestadorServico.Uf = infnfse.PrestadorServico.Endereco.Uf;
                 nfseDest.EnderecoPrestadorServico.CodigoPaisSpecified = false;
-                nfseDest.EnderecoPrestadorServico.Cep = infnfse.PrestadorServico.Endereco.Cep.ToString();
+                nfseDest.EnderecoPrestadorServico.Cep = infnfse.PrestadorServico.Endereco.Cep.ToString("D8");
             }
             if (infnfse.OrgaoGerador != null)
             {
@@ -940,7 +946,7 @@ namespace plugins
                     dinf.Tomador.Endereco.Bairro = oinf.TomadorServico.Endereco.Bairro;
                     dinf.Tomador.Endereco.CodigoMunicipio = oinf.TomadorServico.Endereco.CodigoMunicipio;
                     dinf.Tomador.Endereco.Uf = oinf.TomadorServico.Endereco.Uf;
-                    dinf.Tomador.Endereco.Cep = oinf.TomadorServico.Endereco.Cep.ToString();
+                    dinf.Tomador.Endereco.Cep = oinf.TomadorServico.Endereco.Cep.ToString("D8");
                 }
                 if (oinf.TomadorServico.Contato != null)
                 {

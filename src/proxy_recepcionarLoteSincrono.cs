@@ -3,6 +3,7 @@ using System;
 using System.Web.Services;
 using System.Web.Services.Description;
 using System.Web.Services.Protocols;
+using System.Xml;
 using System.Xml.Serialization;
 
 namespace proxy_recepcionarLoteSincrono
@@ -33,6 +34,8 @@ namespace proxy_recepcionarLoteSincrono
     public class EnviarLoteRpsSincronoEnvio
     {
         public tcLoteRps LoteRps;
+        [XmlAnyElement("Signature", Namespace = "http://www.w3.org/2000/09/xmldsig#")]
+        public XmlElement Signature;
     }
 
     [XmlType(Namespace = "http://www.abrasf.org.br/nfse.xsd")]
@@ -57,6 +60,8 @@ namespace proxy_recepcionarLoteSincrono
     public class tcDeclaracaoPrestacaoServico
     {
         public tcInfDeclaracaoPrestacaoServico InfDeclaracaoPrestacaoServico;
+        [XmlAnyElement("Signature", Namespace = "http://www.w3.org/2000/09/xmldsig#")]
+        public XmlElement Signature;
     }
 
     [XmlType(Namespace = "http://www.abrasf.org.br/nfse.xsd")]
@@ -71,6 +76,8 @@ namespace proxy_recepcionarLoteSincrono
         public sbyte RegimeEspecialTributacao;
         public sbyte OptanteSimplesNacional;
         public sbyte IncentivoFiscal;
+        [XmlAttribute]
+        public string Id;
     }
 
     [XmlType(Namespace = "http://www.abrasf.org.br/nfse.xsd")]
@@ -96,6 +103,8 @@ namespace proxy_recepcionarLoteSincrono
         public tcValoresDeclaracaoServico Valores;
         public sbyte IssRetido;
         public sbyte ResponsavelRetencao;
+        [XmlIgnore]
+        public bool ResponsavelRetencaoSpecified;
         public string ItemListaServico;
         public string CodigoCnae;
         public string CodigoTributacaoMunicipio;

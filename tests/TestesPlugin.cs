@@ -112,6 +112,8 @@ namespace tests
             string assinado = log.Substring(log.IndexOf("ENVIO assinado"));
             Assert.Contains("<Reference URI=\"#202\">", assinado);
             Assert.Contains("<SignatureValue>", assinado);
+            // a NFS-e emitida traz o RPS como a prefeitura o recebeu: assinado
+            Assert.Contains("<Reference URI=\"#202\">", log.Substring(log.IndexOf("RESPOSTA")));
         }
 
         [Fact]
@@ -125,6 +127,22 @@ namespace tests
             tcValoresDeclaracaoServico valores = nfse.DeclaracaoPrestacaoServico.InfDeclaracaoPrestacaoServico.Servico.Valores;
             Assert.Equal(new[] { 6.5m, 45m, 5m }, new[] { valores.ValorPis, valores.ValorIss, valores.Aliquota });
             Assert.True(valores.ValorPisSpecified);
+            Assert.Equal("01001000", nfse.DeclaracaoPrestacaoServico.InfDeclaracaoPrestacaoServico.Tomador.Endereco.Cep);
+        }
+
+        [Fact]
+        public void EnviaTomadorNoExteriorSemCep()
+        {
+            BeltaroEnviarLoteRpsEnvio envio = Le<BeltaroEnviarLoteRpsEnvio>("lote1.xml");
+            tcInfDeclaracaoPrestacaoServico inf = envio.EnviarLoteRpsEnvio.LoteRps.ListaRps[0].InfDeclaracaoPrestacaoServico;
+            inf.Rps.IdentificacaoRps.Numero = "208";
+            inf.Tomador.Endereco.CodigoPais = 1600;
+            inf.Tomador.Endereco.Cep = null;
+            string resposta = "";
+
+            plugin.BeltaroEnviarLoteRps(envio, url, null, ref resposta);
+
+            Nfse(ConsultaLote("A.208"));
         }
 
         [Fact]
@@ -192,6 +210,17 @@ namespace tests
         public void ProtocoloDesconhecidoTrazAMensagemDaPrefeitura()
         {
             Assert.Contains("não encontrado", Mensagem(ConsultaLote("987654")));
+        }
+
+        [Fact]
+        public void ConsultaLoteEmHttpsSemCertificadoVaiAoWebService()
+        {
+            BeltaroConsultarLoteRpsEnvio envio = Le<BeltaroConsultarLoteRpsEnvio>("consultarlote.xml");
+            envio.ConsultarLoteRpsEnvio.Protocolo = "987654";
+            string resposta = "";
+
+            // o substituto só fala http: a consulta chega à conexão, que falha
+            Assert.IsType<WebException>(Record.Exception(() => plugin.BeltaroConsultarLoteRps(envio, url.Replace("http:", "https:"), null, ref resposta)));
         }
 
         [Fact]
