@@ -69,12 +69,12 @@ namespace tests
             return LeTexto<EnviarLoteRpsResposta>(resposta);
         }
 
-        private ConsultarLoteRpsResposta ConsultaLote(string protocolo)
+        private ConsultarLoteRpsResposta ConsultaLote(string protocolo, string endereco = null)
         {
             BeltaroConsultarLoteRpsEnvio envio = Le<BeltaroConsultarLoteRpsEnvio>("consultarlote.xml");
             envio.ConsultarLoteRpsEnvio.Protocolo = protocolo;
             string resposta = "";
-            plugin.BeltaroConsultarLoteRps(envio, url, null, ref resposta);
+            plugin.BeltaroConsultarLoteRps(envio, endereco ?? url, null, ref resposta);
             return LeTexto<ConsultarLoteRpsResposta>(resposta);
         }
 
@@ -215,12 +215,8 @@ namespace tests
         [Fact]
         public void ConsultaLoteEmHttpsSemCertificadoVaiAoWebService()
         {
-            BeltaroConsultarLoteRpsEnvio envio = Le<BeltaroConsultarLoteRpsEnvio>("consultarlote.xml");
-            envio.ConsultarLoteRpsEnvio.Protocolo = "987654";
-            string resposta = "";
-
             // o substituto só fala http: a consulta chega à conexão, que falha
-            Assert.IsType<WebException>(Record.Exception(() => plugin.BeltaroConsultarLoteRps(envio, url.Replace("http:", "https:"), null, ref resposta)));
+            Assert.IsType<WebException>(Record.Exception(() => ConsultaLote("987654", url.Replace("http:", "https:"))));
         }
 
         [Fact]
