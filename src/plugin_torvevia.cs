@@ -75,8 +75,7 @@ namespace plugins
             ms.Read(fluxoXml, 0, (int)ms.Length);
             string strXmlprov = Encoding.UTF8.GetString(fluxoXml);
             strXmlprov = strXmlprov.Replace("<InfDeclaracaoPrestacaoServico>", "<InfDeclaracaoPrestacaoServico Id=\"" + enviarLoteRpsEnvio.LoteRps.ListaRps[0].InfDeclaracaoPrestacaoServico.Rps.IdentificacaoRps.Numero + "\">");
-            string aux = strXmlprov;
-            strXmlprov = aux.Replace(" <Rps>" + envio.ComplementoRps[0].IdentificacaoRps.Numero, "<Rps Id=\"" + enviarLoteRpsEnvio.LoteRps.NumeroLote + enviarLoteRpsEnvio.LoteRps.ListaRps[0].InfDeclaracaoPrestacaoServico.Rps.IdentificacaoRps.Numero + "\">");
+            strXmlprov = strXmlprov.Replace(" <Rps>" + envio.ComplementoRps[0].IdentificacaoRps.Numero, "<Rps Id=\"" + enviarLoteRpsEnvio.LoteRps.NumeroLote + enviarLoteRpsEnvio.LoteRps.ListaRps[0].InfDeclaracaoPrestacaoServico.Rps.IdentificacaoRps.Numero + "\">");
             // NÃO ALTERAR //////////////////////////////////////////////////////////////
 
             // na omissão do responsável, o XML não deverá conter a TAG <ResponsavelRetencao>
@@ -554,7 +553,6 @@ namespace plugins
                 nfsetipos.tcInfNfse newNfse = tp[0].Nfse.InfNfse;
                 ConverteNfse(orig.ListaNfse, newNfse);
                 fileconsult = newNfse.Numero;
-                ms = new MemoryStream(512000);
                 xs = new XmlSerializer(typeof(tcInfNfse));
                 xs.Serialize(ms, newNfse);
                 ms.Seek(0, SeekOrigin.Begin);
@@ -806,10 +804,7 @@ namespace plugins
         private void ConverteNfse(proxy_recepcionarLoteSincrono.EnviarLoteRpsSincronoRespostaListaNfse
             nfseOrig, tcInfNfse nfseDest)
         {
-            proxy_recepcionarLoteSincrono.tcInfNfse infnfse =
-                new proxy_recepcionarLoteSincrono.tcInfNfse();
-
-            infnfse = nfseOrig.CompNfse[0].Nfse.InfNfse;
+            proxy_recepcionarLoteSincrono.tcInfNfse infnfse = nfseOrig.CompNfse[0].Nfse.InfNfse;
 
             nfseDest.Id = infnfse.Id;
             nfseDest.Numero = infnfse.Numero.ToString();
