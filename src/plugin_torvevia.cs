@@ -559,7 +559,7 @@ namespace plugins
                 fluxoXml = new byte[ms.Length];
                 ms.Read(fluxoXml, 0, (int)ms.Length);
                 strXmlres = Encoding.UTF8.GetString(fluxoXml);
-                strXmlres = "<?xml version=\"1.0\" encoding=\"UTF-8\"?><ConsultarLoteRpsResposta xmlns=\"http://www.abrasf.org.br/nfse.xsd\"><Situacao>4</Situacao><ListaNfse>" + Funcoes.FunGenericas.MontaCompNfse(strXmlres, cnpj) + "</ListaNfse></ConsultarLoteRpsResposta>";
+                strXmlres = "<?xml version=\"1.0\" encoding=\"UTF-8\"?><ConsultarLoteRpsResposta xmlns=\"" + NAMESPACE + "\"><Situacao>4</Situacao><ListaNfse>" + Funcoes.FunGenericas.MontaCompNfse(strXmlres, cnpj) + "</ListaNfse></ConsultarLoteRpsResposta>";
                 // NÃO ALTERAR //////////////////////////////////////////////////////////////
             }
             else
