@@ -691,11 +691,8 @@ namespace plugins
 
             if (orig.ListaMensagemRetorno != null && orig.ListaMensagemRetorno.Length > 0)
             {
-                if (orig.ListaMensagemRetorno != null && orig.ListaMensagemRetorno.Length > 0)
-                {
-                    dest.Item = new nfsetipos.ListaMensagemRetorno();
-                    ConverteListaMensagemRetorno(orig.ListaMensagemRetorno, (nfsetipos.ListaMensagemRetorno)dest.Item);
-                }
+                dest.Item = new nfsetipos.ListaMensagemRetorno();
+                ConverteListaMensagemRetorno(orig.ListaMensagemRetorno, (nfsetipos.ListaMensagemRetorno)dest.Item);
             }
             else
             {
