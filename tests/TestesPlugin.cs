@@ -58,12 +58,16 @@ namespace tests
             return (T)new XmlSerializer(typeof(T)).Deserialize(new StringReader(xml));
         }
 
-        private EnviarLoteRpsResposta Envia(string numero, string discriminacao, X509Certificate2 certificado = null)
+        private EnviarLoteRpsResposta Envia(string numero, string discriminacao, X509Certificate2 certificado = null, Action<tcInfDeclaracaoPrestacaoServico> ajusta = null)
         {
             BeltaroEnviarLoteRpsEnvio envio = Le<BeltaroEnviarLoteRpsEnvio>("lote1.xml");
             tcInfDeclaracaoPrestacaoServico inf = envio.EnviarLoteRpsEnvio.LoteRps.ListaRps[0].InfDeclaracaoPrestacaoServico;
             inf.Rps.IdentificacaoRps.Numero = numero;
             inf.Servico.Discriminacao = discriminacao;
+            if (ajusta != null)
+            {
+                ajusta(inf);
+            }
             string resposta = "";
             plugin.BeltaroEnviarLoteRps(envio, url, certificado, ref resposta);
             return LeTexto<EnviarLoteRpsResposta>(resposta);
@@ -133,14 +137,11 @@ namespace tests
         [Fact]
         public void EnviaTomadorNoExteriorSemCep()
         {
-            BeltaroEnviarLoteRpsEnvio envio = Le<BeltaroEnviarLoteRpsEnvio>("lote1.xml");
-            tcInfDeclaracaoPrestacaoServico inf = envio.EnviarLoteRpsEnvio.LoteRps.ListaRps[0].InfDeclaracaoPrestacaoServico;
-            inf.Rps.IdentificacaoRps.Numero = "208";
-            inf.Tomador.Endereco.CodigoPais = 1600;
-            inf.Tomador.Endereco.Cep = null;
-            string resposta = "";
-
-            plugin.BeltaroEnviarLoteRps(envio, url, null, ref resposta);
+            Envia("208", "Suporte técnico", null, inf =>
+            {
+                inf.Tomador.Endereco.CodigoPais = 1600;
+                inf.Tomador.Endereco.Cep = null;
+            });
 
             Nfse(ConsultaLote("A.208"));
         }
